@@ -127,11 +127,11 @@ public class GameScript : MonoBehaviour
 					weighObject.SetActive (true);
 					showMantra ();
 
-					// Every 10 completed phrases moves to the next level; level 5 would index past
-					// listText.
+					// Every 10 completed phrases moves to the next level, until the last one, where
+					// play goes on.
 					if (success >= 10)
 					{
-						level++;
+						if (level < listText.Length - 1) level++;
 						success = 0;
 						appearedList.Clear ();
 					}
