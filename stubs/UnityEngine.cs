@@ -150,13 +150,8 @@ namespace UnityEngine
 	public class AudioSource : Component
 	{
 		public AudioClip clip;
-		public bool playOnAwake, loop, isPlaying;
-
-		public void Play ()
-		{
-			isPlaying = true;
-			Console.WriteLine ("(sound: " + clip?.name + ")");
-		}
+		public bool playOnAwake, loop;
+		public void Play () => Console.WriteLine ("(sound: " + clip?.name + ")");
 	}
 
 	public class Animator : Component
@@ -173,7 +168,7 @@ namespace UnityEngine
 		public static bool anyKeyDown;
 		public static string inputString = "";
 		internal static KeyCode key;
-		public static bool GetKeyDown (KeyCode k) => anyKeyDown && key == k;
+		public static bool GetKeyDown (KeyCode k) => key == k;
 	}
 
 	public static class Time { public static float deltaTime; }
