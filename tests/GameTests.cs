@@ -47,12 +47,10 @@ public class GameTests
 	}
 
 	// Types the phrase shown but for the CR that ends its line.
-	static string TypePhrase (GameScript game)
+	static void TypePhrase (GameScript game)
 	{
-		string phrase = game.textToType.text;
-		foreach (char c in phrase.TrimEnd ('\r'))
+		foreach (char c in game.textToType.text.TrimEnd ('\r'))
 			Key (c.ToString ());
-		return phrase;
 	}
 
 	[Fact]
