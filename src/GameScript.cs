@@ -140,7 +140,7 @@ public class GameScript : MonoBehaviour
 					StartCoroutine (newTextShowDelay ());
 				}
 			} 
-			else if (!Input.GetKeyDown (KeyCode.LeftShift) && !Input.GetKeyDown (KeyCode.RightShift) && !Input.GetKeyDown (KeyCode.CapsLock) && !Input.GetKeyDown (KeyCode.LeftControl) && !Input.GetKeyDown (KeyCode.RightControl)) 
+			else if (Input.inputString != "" && !Input.GetKeyDown (KeyCode.LeftShift) && !Input.GetKeyDown (KeyCode.RightShift) && !Input.GetKeyDown (KeyCode.CapsLock) && !Input.GetKeyDown (KeyCode.LeftControl) && !Input.GetKeyDown (KeyCode.RightControl)) 
 			{
 				// if user press the wrong button
 				audioSource.clip = sfx [5];

@@ -214,7 +214,7 @@ namespace UnityEngine
 			while (!quit)
 			{
 				if (Console.KeyAvailable)
-					Press (Console.ReadKey (true).KeyChar.ToString ());
+					Press (Console.ReadKey (true).KeyChar.ToString ().Trim ('\0'));
 				Frame (1f / 60f);
 				Thread.Sleep (16);
 			}

@@ -182,6 +182,7 @@ public class GameTests
 		GameScript game = StartGame ();
 		string phrase = game.textToType.text;
 		Key ("", KeyCode.LeftShift);
+		Key ("");
 		Key (phrase.Substring (0, 1));
 		Assert.Equal (0, Sounds ("wrong"));
 
