@@ -226,7 +226,7 @@ public class GameScript : MonoBehaviour
 		randomNewText (level);
 		delayRunning = false;
 		// reset the time bar
-		time = 3.0f;
+		time = maxTime;
 	}
 
 	IEnumerator textBlink ()
